@@ -137,9 +137,9 @@ public class ArcheryGame : MonoBehaviour
         // tick faster than once per second.
         if (!IsInvoking("DecreaseTimeRemaning"))
         {
-            // The first tick fires immediately, so a 60 second limit reaches 0 after about 59
+            // The first tick comes after one second, so a 60 second limit reaches 0 after 60
             // seconds of play.
-            InvokeRepeating("DecreaseTimeRemaning", 0, 1.0f);
+            InvokeRepeating("DecreaseTimeRemaning", 1.0f, 1.0f);
         }
     }
 

@@ -141,6 +141,7 @@ public class ArcheryPlayerController : MonoBehaviour
             }
             else if (currentBowState == BowState.Aiming && !shakingHandsBehaviour.IsWorking())
             {
+                shakingHandsBehaviour.StartShakingHands();
             }
         }
         else
@@ -330,7 +331,7 @@ public class ArcheryPlayerController : MonoBehaviour
         // How strong will arrow be launched,
         var launchRatio = (0.15f + 0.85f * stretchedRatio) * arrowSpeed;
 
-        var arrowVelocity = launchRatio * reversedTransform.forward.normalized;
+        var arrowVelocity = launchRatio * (reversedTransform.rotation * (Vector3.forward + CalculateAimSpread())).normalized;
         arrow.SetVelocity(arrowVelocity);
 
         // The pooled object is enabled only after its velocity is set, so the arrow's first

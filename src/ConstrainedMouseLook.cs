@@ -3,8 +3,8 @@ using UnityEngine;
 public class ConstrainedMouseLook : MonoBehaviour
 {
     //	{
-    //	    Mouse X     = Rotation X axis
-    //	    Mouse Y 	= Rotation Y axis
+    //	    Mouse Y     = Rotation X axis
+    //	    Mouse X 	= Rotation Y axis
     //	}
 
     public float MinimumRotationX = -15.0f;
@@ -56,10 +56,10 @@ public class ConstrainedMouseLook : MonoBehaviour
         {
             float sensitivity = Game.SettingsManager.MouseSensitivity;
 
-            // The X rotation takes "Mouse X" and the Y rotation takes "Mouse Y", as described in
+            // The X rotation takes "Mouse Y" and the Y rotation takes "Mouse X", as described in
             // the block above. Both are clamped to their own limits.
-            var rotationXNew = currentRotation.x + mouseX * sensitivity * Time.deltaTime;
-            var rotationYNew = currentRotation.y + mouseY * sensitivity * Time.deltaTime;
+            var rotationXNew = currentRotation.x + mouseY * sensitivity * Time.deltaTime;
+            var rotationYNew = currentRotation.y + mouseX * sensitivity * Time.deltaTime;
 
             currentRotation.x = Mathf.Clamp(rotationXNew, MinimumRotationX, MaximumRotationX);
             currentRotation.y = Mathf.Clamp(rotationYNew, MinimumRotationY, MaximumRotationY);

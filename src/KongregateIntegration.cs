@@ -125,7 +125,7 @@ public class KongregateIntegration : MonoBehaviour
     
     public void ShowSignInDialog()
     {
-        Application.ExternalCall("if (kongregate.services.isGuest()) { kongregate.services.showRegistrationBox(); }");
+        Application.ExternalEval("if (kongregate.services.isGuest()) { kongregate.services.showRegistrationBox(); }");
     }
 
     private bool CreateSession(string userInfo)
