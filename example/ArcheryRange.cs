@@ -49,7 +49,7 @@ public static class ArcheryRange
         var label = flyingScore.AddComponent<FlyingScore>();
         label.minimumInitialVelocity = new Vector3(-0.5f, 2, 0);
         label.maximumInitialVelocity = new Vector3(0.5f, 3, 0);
-        label.gravity = new Vector3(0, -4, 0);
+        label.gravity = new Vector3(0, -2, 0);
         Resources.Add("FlyingScorePrefab", flyingScore);
         var arrow = Engine.Prefab(Make("Arrow"));
         arrow.AddComponent<Rigidbody>();
@@ -266,6 +266,7 @@ public static class ArcheryRange
         var gameObject = new GameObject(name);
         gameObject.transform.parent = parent;
         gameObject.transform.localPosition = position;
+        gameObject.transform.localRotation = Quaternion.identity;
         return gameObject;
     }
 }

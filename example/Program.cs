@@ -128,8 +128,9 @@ public static class Commands
         }
         else
         {
+            // Two frames: a scene that the click loads gets its first frame too.
             ArcheryRange.Buttons[menu][name]();
-            Engine.Step(FrameTime);
+            Wait(2 * FrameTime);
             Console.WriteLine("clicked " + name + " on " + menu.gameObject.name);
         }
     }
