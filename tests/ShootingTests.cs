@@ -1,0 +1,95 @@
+using UnityEngine;
+using Xunit;
+
+public class ShootingTests
+{
+    [Fact]
+    public void HoldingAndReleasingFire1LaunchesAnArrowAlongTheView()
+    {
+        using (var play = new Play())
+        {
+            play.Run("click Start", "mouse 2 -1 0.5", "down Fire1", "wait 0.6");
+            Assert.Equal(BowState.Drawing, ArcheryRange.Bow.GetCurrentBowState());
+            Assert.Contains("Sound: BowDrawing", play.Output);
+            play.Run("wait 1.4");
+            Assert.Equal(BowState.Aiming, ArcheryRange.Bow.GetCurrentBowState());
+            Assert.True(ArcheryRange.Bow.GetComponent<ShakingHandsBehaviour>().IsWorking());
+            Assert.Equal(30, Camera.main.fieldOfView, 1);
+
+            play.Run("up Fire1");
+            var view = ArcheryRange.Bow.fppCamera.transform.rotation;
+            var flight = Flight();
+            // In the view's frame: along its forward, turned sideways by the aim spread alone.
+            var inView = Quaternion.Inverse(view) * flight.normalized;
+            Assert.InRange(inView.z, 0.998f, 1);
+            Assert.InRange(Mathf.Abs(inView.x), 1e-5f, 0.035f);
+            Assert.Equal(60, flight.magnitude, 0);
+            Assert.Contains("Sound: BowRelease", play.Output);
+            Assert.Equal(60, Camera.main.fieldOfView);
+            Assert.False(ArcheryRange.Bow.animatedArrow.renderer.enabled);
+            play.Run("wait 1");
+            Assert.Equal(BowState.Idle, ArcheryRange.Bow.GetCurrentBowState());
+            Assert.True(ArcheryRange.Bow.animatedArrow.renderer.enabled);
+        }
+    }
+
+    [Fact]
+    public void TheDrawTimeSetsTheLaunchSpeed()
+    {
+        using (var play = new Play())
+        {
+            // to_position lasts 0.5 s, so holding 0.7 s draws for about 0.2 s of the 1 s draw.
+            play.Run("click Start", "hold Fire1 0.7");
+            Assert.InRange(Flight().magnitude, (0.15f + 0.85f * 0.15f) * 60, (0.15f + 0.85f * 0.25f) * 60);
+        }
+    }
+
+    [Fact]
+    public void ReleasingBeforeTheDrawPutsTheBowAwayWithNoArrowAndAZoomBackTo60()
+    {
+        using (var play = new Play())
+        {
+            play.Run("click Start", "hold Fire1 0.3");
+            Assert.Equal(BowState.FromPosition, ArcheryRange.Bow.GetCurrentBowState());
+            play.Run("wait 0.4");
+            Assert.Equal(BowState.Idle, ArcheryRange.Bow.GetCurrentBowState());
+            Assert.Empty(Play.ArrowsInFlight());
+
+            play.Run("down Fire1", "wait 0.9");
+            Assert.InRange(Camera.main.fieldOfView, 40, 55);
+            play.Run("up Fire1");
+            Assert.Equal(60, Camera.main.fieldOfView);
+            Assert.Equal(60, ArcheryRange.Bow.fppCamera.fieldOfView);
+        }
+    }
+
+    [Fact]
+    public void TheMouseTurnsTheViewWithinItsLimitsOnlyInARound()
+    {
+        using (var play = new Play())
+        {
+            play.Run("mouse 3 3 1", "hold Fire1 2");
+            Assert.Equal(Quaternion.identity, ArcheryRange.Rig.transform.localRotation);
+            Assert.Equal(BowState.Idle, ArcheryRange.Bow.GetCurrentBowState());
+            Assert.Empty(Play.ArrowsInFlight());
+
+            play.Run("click Start", "mouse 1 0 1");
+            Assert.Equal(new Vector3(0, 5, 0), ArcheryRange.Rig.transform.localEulerAngles);
+            play.Run("mouse 0 1 1");
+            Assert.Equal(new Vector3(5, 5, 0), ArcheryRange.Rig.transform.localEulerAngles);
+            play.Run("mouse -20 -20 1");
+            Assert.Equal(Quaternion.Euler(-15, -55, 0), ArcheryRange.Rig.transform.localRotation);
+        }
+    }
+
+    /// <summary>
+    /// The velocity of the arrow in flight, over its next frame.
+    /// </summary>
+    private static Vector3 Flight()
+    {
+        var arrow = Assert.Single(Play.ArrowsInFlight()).transform;
+        var from = arrow.position;
+        Commands.Wait(0.02f);
+        return (arrow.position - from) / 0.02f;
+    }
+}
