@@ -165,7 +165,7 @@ namespace UnityEngine
             }
 
             var t = Math.Min(1f, maxDegreesDelta / angle);
-            return From(N.Quaternion.Slerp(from.ToNumerics(), to.ToNumerics(), t));
+            return From(N.Quaternion.Normalize(N.Quaternion.Slerp(from.ToNumerics(), to.ToNumerics(), t)));
         }
 
         public static float Dot(Quaternion a, Quaternion b)
@@ -180,8 +180,9 @@ namespace UnityEngine
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
-            // System.Numerics composes the other way round: its (b * a) applies b first.
-            return From(N.Quaternion.Concatenate(b.ToNumerics(), a.ToNumerics()));
+            // System.Numerics composes the other way round: it concatenates b, then a. Normalizing
+            // keeps rounding from adding up over many turns.
+            return From(N.Quaternion.Normalize(N.Quaternion.Concatenate(b.ToNumerics(), a.ToNumerics())));
         }
 
         public static Vector3 operator *(Quaternion rotation, Vector3 point)
