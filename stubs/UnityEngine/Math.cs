@@ -18,11 +18,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero { get { return new Vector2(0, 0); } }
-
-        public override string ToString()
-        {
-            return string.Format("({0:0.00}, {1:0.00})", x, y);
-        }
     }
 
     public struct Vector3
