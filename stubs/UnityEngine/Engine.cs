@@ -89,7 +89,7 @@ namespace UnityEngine
             now += Time.deltaTime;
             Time.time = (float)now;
 
-            foreach (var component in Live().Where(c => !c.started))
+            foreach (var component in Live().Where(c => !c.started && c.live))
             {
                 component.started = true;
                 Send(component, "Start");
