@@ -16,22 +16,14 @@ public class EngineLoopTests
         Engine.Step(0.02f);
         ArcheryGame.Instance.BeginRound();
 
-        Step(0.98f);
+        Commands.Wait(0.98f);
         Assert.Equal(60, ArcheryGame.Instance.TimeRemaining);
-        Step(0.02f);
+        Commands.Wait(0.02f);
         Assert.Equal(59, ArcheryGame.Instance.TimeRemaining);
         Time.timeScale = 0.5f;
-        Step(1);
+        Commands.Wait(1);
         Assert.Equal(59, ArcheryGame.Instance.TimeRemaining);
-        Step(1);
+        Commands.Wait(1);
         Assert.Equal(58, ArcheryGame.Instance.TimeRemaining);
-    }
-
-    private static void Step(float seconds)
-    {
-        for (var frames = (int)System.Math.Round(seconds / 0.02f); frames > 0; frames--)
-        {
-            Engine.Step(0.02f);
-        }
     }
 }

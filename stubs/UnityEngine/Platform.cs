@@ -167,8 +167,9 @@ namespace UnityEngine
 
         public static void Save()
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-            File.WriteAllLines(FilePath, Values.Select(pair => pair.Key + "=" + pair.Value));
+            var saved = Values;
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(loadedPath)));
+            File.WriteAllLines(loadedPath, saved.Select(pair => pair.Key + "=" + pair.Value));
         }
 
         private static string FilePath
@@ -187,9 +188,10 @@ namespace UnityEngine
         {
             get
             {
-                if (values == null || loadedPath != FilePath)
+                var path = FilePath;
+                if (values == null || loadedPath != path)
                 {
-                    loadedPath = FilePath;
+                    loadedPath = path;
                     values = File.Exists(loadedPath)
                         ? File.ReadAllLines(loadedPath).Select(line => line.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]))
                         : new Dictionary<string, int>();
