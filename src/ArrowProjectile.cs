@@ -61,6 +61,12 @@ public class ArrowProjectile : MonoBehaviour
             return;
         }
 
+        if (transform.position.y < minimumHeight)
+        {
+            GetComponent<PooledGameObject>().Disable();
+            return;
+        }
+
         // The ray starts 1.5 * 1.65 = 2.475 units behind the arrow and runs 2.75 units forward. It
         // therefore reaches past the tip and also covers the ground the arrow passed since the
         // last step, so a fast arrow still registers thin targets.

@@ -28,6 +28,8 @@ public class ConstrainedMouseLook : MonoBehaviour
     {
         var euler = transform.localEulerAngles;
         initialRotation = new Vector3(euler.x, euler.y, euler.z);
+        // The limits are signed, so the start is taken in -180..180 degrees.
+        currentRotation = new Vector3(Mathf.DeltaAngle(0, euler.x), Mathf.DeltaAngle(0, euler.y), euler.z);
     }
 
     // Update is called once per frame

@@ -49,9 +49,8 @@ public class FlyingScore : MonoBehaviour
         transform.position = position;
 
         var lookAtPosition = (position - Camera.main.transform.position);
-        // The y component is replaced by the position's absolute height, not zeroed, so the text's
-        // tilt depends on its world height.
-        lookAtPosition.y = position.y;
+        // The y component is zeroed, so the text stands upright facing the camera's level.
+        lookAtPosition.y = 0;
         lookAtPosition.Normalize();
         transform.rotation = Quaternion.LookRotation(lookAtPosition);
 

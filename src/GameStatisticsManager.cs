@@ -143,7 +143,7 @@ public class GameStatisticsManager
             }
         }
 
-        // Every shot that is not on a moving target counts as static, including misses.
+        // Every hit that is not on a moving target counts as static.
         if (hitInfo.IsMovingTarget)
         {
             MovingHits++;
@@ -152,7 +152,7 @@ public class GameStatisticsManager
                 MovingHitsIncremented();
             }
         }
-        else
+        else if (hitInfo.IsHit)
         {
             StaticHits++;
         }

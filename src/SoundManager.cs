@@ -56,9 +56,9 @@ public class SoundManager : MonoBehaviour
         }
         else
         {
-            if (Game.IsGamePaused)
+            if (Game.IsGamePaused && audio.clip != MenuMusic)
             {
-                // Stopping while paused restarts the menu music from the beginning.
+                // Stopping as the pause switches to the menu music starts it from the beginning.
                 audio.Stop();
             }
 

@@ -100,7 +100,7 @@ public class HitTests
         Assert.Equal(225, statistics.Score);
         Assert.Equal(new[] { 4, 3, 1 }, new[] { statistics.Shots, statistics.Hits, statistics.Misses });
         Assert.Equal(new[] { 1, 1, 1, 0 }, new[] { statistics.Bullseyes, statistics.Fifties, statistics.TwentyFives, statistics.HeadShots });
-        Assert.Equal(new[] { 1, 1, 3 }, new[] { statistics.DistantHits, statistics.MovingHits, statistics.StaticHits });
+        Assert.Equal(new[] { 1, 1, 2 }, new[] { statistics.DistantHits, statistics.MovingHits, statistics.StaticHits });
         Assert.Equal(75, statistics.Accuracy);
         Assert.Equal(4, raised);
     }

@@ -83,6 +83,28 @@ public class SettingsTests
     }
 
     [Fact]
+    public void PausedOutsideARoundTheMenuMusicPlaysOn()
+    {
+        using (var play = new Play())
+        {
+            Engine.RegisterScene("Music", () =>
+            {
+                new GameObject("ArcheryGame").AddComponent<ArcheryGame>();
+                var sound = new GameObject("SoundManager");
+                sound.AddComponent<AudioSource>().playOnAwake = false;
+                sound.AddComponent<SoundManager>().MenuMusic = new AudioClip("MenuMusic", 120);
+            });
+            Engine.LoadScene("Music");
+            play.Run("wait 0.02");
+            Play.Game.PauseGame();
+            var length = play.Output.Length;
+            play.Run("wait 1");
+            Assert.Equal(new[] { "waited 1 s" }, play.LinesSince(length));
+            Assert.True(GameObject.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+        }
+    }
+
+    [Fact]
     public void SettingsDefaultUntilStoredAndReadStoredValues()
     {
         var file = Path.GetTempFileName();

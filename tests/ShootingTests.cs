@@ -82,6 +82,36 @@ public class ShootingTests
         }
     }
 
+    [Fact]
+    public void TheViewTurnsOnFromTheRotationItStartsWith()
+    {
+        using (var play = new Play())
+        {
+            Engine.RegisterScene("Tilted", () =>
+            {
+                ArcheryRange.Build();
+                ArcheryRange.Rig.transform.localEulerAngles = new Vector3(-5, 20, 0);
+            });
+            Engine.LoadScene("Tilted");
+            play.Run("wait 0.02", "click Start", "mouse 1 0 1");
+            Assert.Equal(Quaternion.Euler(-5, 25, 0), ArcheryRange.Rig.transform.localRotation);
+        }
+    }
+
+    [Fact]
+    public void AnArrowThatFallsPastTheMinimumHeightGoesBackToThePool()
+    {
+        using (var play = new Play())
+        {
+            // With no ground, an arrow shot low passes under the targets and falls on.
+            ArcheryRange.TargetHolders[1].gameObject.SetActive(false);
+            play.Run("click Start", "mouse 0 20 1", "hold Fire1 2", "wait 0.1");
+            Assert.Single(Play.ArrowsInFlight());
+            play.Run("wait 1.5");
+            Assert.Empty(Play.ArrowsInFlight());
+        }
+    }
+
     /// <summary>
     /// The velocity of the arrow in flight, over its next frame.
     /// </summary>

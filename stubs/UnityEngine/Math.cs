@@ -223,6 +223,15 @@ namespace UnityEngine
         public static float Sqrt(float value) { return (float)Math.Sqrt(value); }
         public static float Floor(float value) { return (float)Math.Floor(value); }
 
+        /// <summary>
+        /// The shortest turn from current to target, in -180..180 degrees.
+        /// </summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            var delta = (target - current) % 360;
+            return delta > 180 ? delta - 360 : delta < -180 ? delta + 360 : delta;
+        }
+
         public static float Clamp(float value, float min, float max)
         {
             return value < min ? min : value > max ? max : value;
