@@ -213,7 +213,7 @@ public static class Commands
 
     private static string Signed(float angle)
     {
-        return ((angle > 180 ? angle - 360 : angle) + 0f).ToString("0.0");
+        return (Mathf.DeltaAngle(0, angle) + 0f).ToString("0.0");
     }
 
     private static float Number(string word)

@@ -49,7 +49,7 @@ public class TargetTests
             target.Activate();
             play.Run("wait 0.6");
             Assert.True(hinge.IsUp());
-            Assert.InRange(Signed(target.transform.localEulerAngles.x), -3.7f, 0.01f);
+            Assert.InRange(Mathf.DeltaAngle(0, target.transform.localEulerAngles.x), -3.7f, 0.01f);
             Assert.All(target.GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.enabled));
 
             play.Run("wait 6.3");
@@ -103,10 +103,5 @@ public class TargetTests
             Assert.InRange(farthest, 9.9f, 10.1f);
             Assert.InRange(mover.transform.position.x, start.x - 0.1f, start.x + 0.1f);
         }
-    }
-
-    private static float Signed(float angle)
-    {
-        return angle > 180 ? angle - 360 : angle;
     }
 }
