@@ -54,6 +54,12 @@ public class HitTests
                 target.Deactivate();
             }
 
+            // The director raises none of them again into the arrow's way.
+            foreach (var target in ArcheryRange.Targets)
+            {
+                target.CanBeActivated = false;
+            }
+
             play.Run("wait 1");
             Assert.Equal(0, Play.Game.StatisticsManager.Hits);
             Assert.Equal(1, Play.Game.StatisticsManager.Misses);
