@@ -18,12 +18,13 @@ public class ShootingTests
 
             play.Run("up Fire1");
             var view = ArcheryRange.Bow.fppCamera.transform.rotation;
-            var flight = Flight();
-            // In the view's frame: along its forward, turned sideways by the aim spread alone.
-            var inView = Quaternion.Inverse(view) * flight.normalized;
+            // Less the one step of the arrow's own gravity that its first frame adds.
+            var launch = Flight() - 30 * Physics.gravity * 0.02f * 0.02f;
+            // In the view's frame: along its forward, turned aside by the aim spread alone.
+            var inView = Quaternion.Inverse(view) * launch.normalized;
             Assert.InRange(inView.z, 0.998f, 1);
-            Assert.InRange(Mathf.Abs(inView.x), 1e-5f, 0.035f);
-            Assert.Equal(60, flight.magnitude, 0);
+            Assert.InRange(new Vector3(inView.x, inView.y, 0).magnitude, 1e-5f, 0.035f);
+            Assert.Equal(60, launch.magnitude, 0);
             Assert.Contains("Sound: BowRelease", play.Output);
             Assert.Equal(60, Camera.main.fieldOfView);
             Assert.False(ArcheryRange.Bow.animatedArrow.renderer.enabled);
