@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum WrapMode
     {
         Once = 1,
-        Loop = 2,
         ClampForever = 8
     }
 
@@ -51,7 +50,7 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
 
         /// <summary>
-        /// At its end (0 when it runs back) Once stops, Loop wraps and ClampForever holds.
+        /// At its end (0 when it runs back) Once stops and ClampForever holds.
         /// </summary>
         internal void Advance(float deltaTime)
         {
@@ -61,11 +60,7 @@ namespace UnityEngine
                 return;
             }
 
-            if (wrapMode == WrapMode.Loop)
-            {
-                time = (time % length + length) % length;
-            }
-            else if (wrapMode == WrapMode.ClampForever)
+            if (wrapMode == WrapMode.ClampForever)
             {
                 time = Mathf.Clamp(time, 0, length);
             }

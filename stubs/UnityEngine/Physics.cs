@@ -6,13 +6,6 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public Collider()
-        {
-            enabled = true;
-        }
-
-        public bool enabled { get; set; }
-
         /// <summary>
         /// The distance along the ray (origin and normalized direction in world space) at which it
         /// enters the collider, or null when it misses or starts inside.
@@ -89,8 +82,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
 
-        public Vector3 point { get; internal set; }
-
         public float distance { get; internal set; }
     }
 
@@ -124,7 +115,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         /// <summary>
-        /// The nearest collider that the ray meets within maxDistance, among enabled colliders of
+        /// The nearest collider that the ray meets within maxDistance, among the colliders of
         /// active objects on the mask's layers whose rigidbody, if any, detects collisions.
         /// </summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -133,7 +124,7 @@ namespace UnityEngine
             var normalized = direction.normalized;
             foreach (var collider in Engine.SceneComponents<Collider>())
             {
-                if (!collider.enabled || !collider.gameObject.activeInHierarchy || (layerMask & (1 << collider.gameObject.layer)) == 0
+                if (!collider.gameObject.activeInHierarchy || (layerMask & (1 << collider.gameObject.layer)) == 0
                     || !DetectsCollisions(collider.transform))
                 {
                     continue;
@@ -142,7 +133,7 @@ namespace UnityEngine
                 var distance = collider.Intersect(origin, normalized);
                 if (distance <= maxDistance && (hitInfo.collider == null || distance < hitInfo.distance))
                 {
-                    hitInfo = new RaycastHit { collider = collider, point = origin + normalized * distance.Value, distance = distance.Value };
+                    hitInfo = new RaycastHit { collider = collider, distance = distance.Value };
                 }
             }
 
