@@ -307,10 +307,10 @@ public class ArcheryGame : MonoBehaviour
     private FlyingScore SpawnFlyingScore(Vector3 location, string text, bool animate)
     {
         // Scale FlyingScore to target size 
-        var gsCamera = Camera.main.transform.position;
+        var cameraPosition = Camera.main.transform.position;
 
-        var targetZ = Mathf.Abs(21.63114f - gsCamera.z);
-        var flyZ = Mathf.Abs(location.z - gsCamera.z);
+        var targetZ = Mathf.Abs(21.63114f - cameraPosition.z);
+        var flyZ = Mathf.Abs(location.z - cameraPosition.z);
         float baseScale = 1.5f;
         float newScale = 0.75f + baseScale * (flyZ / targetZ);
         

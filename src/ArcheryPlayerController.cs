@@ -321,8 +321,8 @@ public class ArcheryPlayerController : MonoBehaviour
 
     private void LaunchArrow()
     {
-        var reversedTransform = fppCamera.transform;
-        var projectile = GameObjectPool.Instance.Spawn(projectilePrefab, projectileStartPositionReference.position, reversedTransform.rotation);
+        var cameraTransform = fppCamera.transform;
+        var projectile = GameObjectPool.Instance.Spawn(projectilePrefab, projectileStartPositionReference.position, cameraTransform.rotation);
         var arrow = projectile.GetComponent<ArrowProjectile>();
 
         // How strong bow is stretched.
@@ -331,7 +331,7 @@ public class ArcheryPlayerController : MonoBehaviour
         // How strong will arrow be launched,
         var launchRatio = (0.15f + 0.85f * stretchedRatio) * arrowSpeed;
 
-        var arrowVelocity = launchRatio * (reversedTransform.rotation * (Vector3.forward + CalculateAimSpread())).normalized;
+        var arrowVelocity = launchRatio * (cameraTransform.rotation * (Vector3.forward + CalculateAimSpread())).normalized;
         arrow.SetVelocity(arrowVelocity);
 
         // The pooled object is enabled only after its velocity is set, so the arrow's first
