@@ -90,7 +90,6 @@ public class ArcheryHud : Menu
     private bool ShouldDisplayCrosshair()
     {
         // The crosshair is hidden in every other bow state.
-        var shouldDisplay = Player.GetCurrentBowState() == BowState.Aiming || Player.GetCurrentBowState() == BowState.Drawing;
-        return shouldDisplay;
+        return Player.GetCurrentBowState() == BowState.Aiming || Player.GetCurrentBowState() == BowState.Drawing;
     }
 }

@@ -354,8 +354,7 @@ public class ArcheryPlayerController : MonoBehaviour
 
         var randomY = Random.Range(-circleY, circleY);
 
-        var result = new Vector3(circleX, randomY, 0.0f);
-        return result;
+        return new Vector3(circleX, randomY, 0.0f);
     }
 
     public BowState GetCurrentBowState()
@@ -411,7 +410,6 @@ public class ArcheryPlayerController : MonoBehaviour
         
         // The clip's length is scaled by speed and by timeScale. For example, a 2 s clip at speed
         // 2 and timeScale 1 lasts 1 s.
-        var result = actualTimeScale / animSpeed * anim.length;
-        return result;
+        return actualTimeScale / animSpeed * anim.length;
     }
 }

@@ -103,14 +103,12 @@ public class TargetDirector : MonoBehaviour
     {
         // During warm-up only the chosen WarmupTargets can rise, and the full set of children is
         // used afterwards.
-        var result = IsWarmupOver() ? _targets : WarmupTargets;
-        return result;
+        return IsWarmupOver() ? _targets : WarmupTargets;
     }
 
     UpDownArcheryTargetController[] GetActivatableTargetsPool()
     {
-        var result = IsWarmupOver() ? _activatableTargets : _warmupActivatableTargets;
-        return result;
+        return IsWarmupOver() ? _activatableTargets : _warmupActivatableTargets;
     }
 
     private bool IsWarmupOver()
