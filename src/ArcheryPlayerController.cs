@@ -96,7 +96,7 @@ public class ArcheryPlayerController : MonoBehaviour
 
             var currentNormalizedAimSpreadNew = currentNormalizedAimSpread + aimSpreadVelocity;
 
-            currentNormalizedAimSpread = Mathf.Clamp(currentNormalizedAimSpreadNew, 0.0f, 1.0f);
+            currentNormalizedAimSpread = Mathf.Clamp(currentNormalizedAimSpreadNew, 0.0f, MaximumNormalizedAimSpread);
         }
     }
 
