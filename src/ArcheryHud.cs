@@ -71,8 +71,8 @@ public class ArcheryHud : Menu
 
         // Width doubles at full spread: with width 20 and spread 0.5 the side is 30; the square
         // uses width only.
-        float normalizedCrosshairsize = InitialCrosshairSize.x + InitialCrosshairSize.x*Player.GetNormalizedAimSpread();
-        CrosshairRect.sizeDelta = new Vector2(normalizedCrosshairsize, normalizedCrosshairsize);
+        float crosshairSize = InitialCrosshairSize.x + InitialCrosshairSize.x*Player.GetNormalizedAimSpread();
+        CrosshairRect.sizeDelta = new Vector2(crosshairSize, crosshairSize);
     }
 
     private void UpdateScoreLabel()

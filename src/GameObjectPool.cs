@@ -139,13 +139,13 @@ public class GameObjectPool : MonoBehaviour
         PooledGameObject pooledObject = null;
         if (gameObjectPool.ContainsKey(prefab))
         {
-            var pools = gameObjectPool[prefab];
+            var objectPool = gameObjectPool[prefab];
 
-            foreach (var pool in pools)
+            foreach (var candidate in objectPool)
             {
-                if (!pool.IsInUse())
+                if (!candidate.IsInUse())
                 {
-                    pooledObject = pool;
+                    pooledObject = candidate;
                     break;
                 }
             }

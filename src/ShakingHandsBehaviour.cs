@@ -34,10 +34,10 @@ public class ShakingHandsBehaviour : MonoBehaviour
 
     void Rotate()
     {
-        var currentObject = rotatedObject.transform;
-        currentObject.localRotation = Quaternion.RotateTowards(currentObject.localRotation, endRotation, rotationSpeed * Time.deltaTime * 0.5f);
+        var rotatedTransform = rotatedObject.transform;
+        rotatedTransform.localRotation = Quaternion.RotateTowards(rotatedTransform.localRotation, endRotation, rotationSpeed * Time.deltaTime * 0.5f);
 
-        float angleDotProduct = Quaternion.Dot(currentObject.localRotation, endRotation);
+        float angleDotProduct = Quaternion.Dot(rotatedTransform.localRotation, endRotation);
         if (angleDotProduct > 0.999999)
         {
             // When the hands reach their target rotation, shaking goes on only if that target was
