@@ -329,9 +329,9 @@ public class ArcheryPlayerController : MonoBehaviour
         var stretchedRatio = (Mathf.Clamp(drawingStopTime - drawingStartTime, 0.1f, drawingAnimationTime)) / drawingAnimationTime;
 
         // How strong will arrow be launched,
-        var launchRatio = (0.15f + 0.85f * stretchedRatio) * arrowSpeed;
+        var launchSpeed = (0.15f + 0.85f * stretchedRatio) * arrowSpeed;
 
-        var arrowVelocity = launchRatio * (cameraTransform.rotation * (Vector3.forward + CalculateAimSpread())).normalized;
+        var arrowVelocity = launchSpeed * (cameraTransform.rotation * (Vector3.forward + CalculateAimSpread())).normalized;
         arrow.SetVelocity(arrowVelocity);
 
         // The pooled object is enabled only after its velocity is set, so the arrow's first

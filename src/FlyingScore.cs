@@ -48,11 +48,11 @@ public class FlyingScore : MonoBehaviour
     {
         transform.position = position;
 
-        var lookAtPosition = (position - Camera.main.transform.position);
+        var lookDirection = (position - Camera.main.transform.position);
         // The y component is zeroed, so the text stands upright facing the camera's level.
-        lookAtPosition.y = 0;
-        lookAtPosition.Normalize();
-        transform.rotation = Quaternion.LookRotation(lookAtPosition);
+        lookDirection.y = 0;
+        lookDirection.Normalize();
+        transform.rotation = Quaternion.LookRotation(lookDirection);
 
         textMesh.text = text;
         shouldAnimate = animate;
