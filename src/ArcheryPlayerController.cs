@@ -50,7 +50,7 @@ public class ArcheryPlayerController : MonoBehaviour
     private float drawingStopTime;
     private float drawingAnimationTime = 0;
 
-    // How spread the arrow flight will be. 0 is maximum spread and 1 is minimum spread.
+    // How spread the arrow flight will be. 0 is minimum spread and 1 is maximum spread.
     private float currentNormalizedAimSpread;
     private float aimSpreadVelocity;
 
